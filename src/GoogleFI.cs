@@ -720,9 +720,9 @@ namespace GoogleFiMag
             }
             if (sortie != "")
             {
-                // The dot is swapped for a comma before conversion, so the parse only holds under
-                // a culture whose decimal mark is a comma; an empty answer returns 0.
-                return System.Convert.ToDouble(sortie.Replace('.', ','));
+                // The service writes '.' decimals, so the text is converted with the invariant
+                // culture whatever the caller's; an empty answer returns 0.
+                return System.Convert.ToDouble(sortie, System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {

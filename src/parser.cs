@@ -82,9 +82,9 @@ namespace GoogleFiMag
             }
             int n = debut + 4;
 
-            // Two-digit years starting with 0 or 1 map to 20xx and all others to 19xx, so "12"
-            // gives 2012 and "98" gives 1998, while "25" gives 1925.
-            if (s[n] == '0' || s[n] == '1')
+            // Two-digit years 00 to 49 map to 20xx and 50 to 99 to 19xx, so "12" gives 2012,
+            // "26" gives 2026 and "98" gives 1998.
+            if (s[n] >= '0' && s[n] <= '4')
             {
                 an = "20" + s.Substring(n, 2);
             }
@@ -211,11 +211,10 @@ namespace GoogleFiMag
 
                             for (int i = 0; i < nb_champ; i++)
                             {
-                                // Turning '.' into ',' makes Double.Parse work under a culture
-                                // with a comma decimal separator, but under a '.'-decimal culture
-                                // it changes the value.
-                                bimbo2 = bimboinput[i + 1].Replace(".", ",");
-                                TabFi[cpt, i] = Double.Parse(bimbo2);
+                                // The service writes '.' decimals whatever the caller's
+                                // culture, so the text is parsed with the invariant culture.
+                                bimbo2 = bimboinput[i + 1];
+                                TabFi[cpt, i] = Double.Parse(bimbo2, System.Globalization.CultureInfo.InvariantCulture);
                             }
 
                             cpt--;
