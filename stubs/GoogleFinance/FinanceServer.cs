@@ -24,10 +24,10 @@ namespace GoogleFinance
         private readonly Dictionary<string, string[]> companies = new Dictionary<string, string[]>();
         private readonly HttpListener listener = new HttpListener();
 
-        /// <summary>Loads the quotes of the folder and answers on http://www.google.com:80/ until disposed.</summary>
+        /// <summary>Loads the quotes of the folder (a comment line and a header line first) and answers on http://www.google.com:80/ until disposed.</summary>
         public FinanceServer(string folder)
         {
-            foreach (string[] cells in File.ReadLines(Path.Combine(folder, "quotes.csv")).Skip(1).Select(l => l.Split(',')))
+            foreach (string[] cells in File.ReadLines(Path.Combine(folder, "quotes.csv")).Skip(2).Select(l => l.Split(',')))
             {
                 if (!quotes.ContainsKey(cells[0])) quotes[cells[0]] = new List<Quote>();
                 quotes[cells[0]].Add(new Quote
@@ -38,7 +38,7 @@ namespace GoogleFinance
                     Volume = double.Parse(cells[6], Invariant)
                 });
             }
-            foreach (string[] cells in File.ReadLines(Path.Combine(folder, "companies.csv")).Skip(1).Select(l => l.Split(',')))
+            foreach (string[] cells in File.ReadLines(Path.Combine(folder, "companies.csv")).Skip(2).Select(l => l.Split(',')))
                 companies[cells[0]] = cells;
             listener.Prefixes.Add("http://www.google.com:80/");
             listener.Start();
