@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -15,7 +16,7 @@ namespace GoogleFiMag.Tests
         public static readonly DateTime From = new DateTime(2026, 10, 26), To = new DateTime(2026, 11, 6);
         private readonly GoogleFI daily = new GoogleFI(Tickers, From, To, 1);
 
-        public static void AssertData(DataFI data, string[] fields, Func<string, DateTime, DateTime, System.Collections.Generic.List<(DateTime Date, double[] Values)>> expected)
+        public static void AssertData(DataFI data, string[] fields, Func<string, DateTime, DateTime, List<(DateTime Date, double[] Values)>> expected)
         {
             string[] all = { "Open", "High", "Low", "Close", "Volume" };
             string[] tickers = data.getTabIndex();
@@ -143,7 +144,7 @@ namespace GoogleFiMag.Tests
                 command.CommandText = sql;
                 using (SqliteDataReader reader = command.ExecuteReader())
                 {
-                    var rows = new System.Collections.Generic.List<object[]>();
+                    var rows = new List<object[]>();
                     while (reader.Read())
                     {
                         object[] row = new object[reader.FieldCount];
