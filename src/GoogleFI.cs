@@ -431,8 +431,9 @@ namespace GoogleFiMag
             File.Delete(cur_dir + "\\DataBase_log.ldf");
             File.Delete(cur_dir + "\\export_log.ldf");
             // The bundled empty database from the resources becomes export.mdf, which the data
-            // context is expected to open.
+            // context opens through |DataDirectory|, pointed at cur_dir.
             File.WriteAllBytes(cur_dir + "\\export.mdf", my_file);          //cree le fichier mdf a partir de l'octet contenu dans le fichier "export.mdf"
+            AppDomain.CurrentDomain.SetData("DataDirectory", cur_dir);
             linkDataContext dtc = new linkDataContext();
             DataFI datafi = new DataFI();
             datafi = ExportDataFI(tab_donnee);

@@ -160,7 +160,7 @@ namespace GoogleFiMag.Tests
         public void ExportMDFWritesTheDatabase()
         {
             string file = Path.GetFullPath("quotes-test.mdf");
-            Assert.Equal(file, daily.ExportMDF(new[] { "Volume", "Open" }, file, AppDomain.CurrentDomain.BaseDirectory));
+            Assert.Equal(file, daily.ExportMDF(new[] { "Volume", "Open" }, file, Directory.CreateTempSubdirectory().FullName));
             object[][] rows = Rows(file, "SELECT Indice, Date, PriceOpen, High, Low, PriceClose, Volume FROM historique ORDER BY Indice, Date");
             var expected = Tickers.SelectMany(t => Finance.Days(t, From, To).Select(d => new object[] { t, d.Date.ToString("yyyy-MM-dd HH:mm:ss"), d.Values[0], DBNull.Value, DBNull.Value, DBNull.Value, d.Values[4] }));
             Assert.Equal(expected, rows);
