@@ -145,12 +145,12 @@ namespace GoogleFiMag
                 for (int i = 1; i < tab_index.Length; i++)
                 {
                     path = Requete.getCSV(tab_index[i], start_date, end_date, freq);     //chemin du fichier csv
-                    // Dates from later tickers are read but dropped; only the first ticker's dates
-                    // are kept, so all tickers are stored against that date list.
+                    // Only the first ticker's dates are kept: each row of a later ticker goes to
+                    // its own date in that list, and a date that this ticker lacks stays at zero.
                     parser.readcsv(out dates, out tab_d, path, 5); //on recupere les donnees et les dates present dans les fichiers
                     File.Delete(path);          //Destruction du fichier csv
                     delTempFile();              //Destruction du repertoire temporaire
-                    data.putDataIn(i, tab_d);       //ajout des données dans l'objet dataFI
+                    data.putDataIn(i, alignDates(data, dates, tab_d));       //ajout des données dans l'objet dataFI
                 }
             }
             return data;                        //retourne l'objet contenant les données
@@ -181,10 +181,26 @@ namespace GoogleFiMag
                     parser.readcsv(out dates, out tab_d, path, tab_donnee); //on recupere les donnees et les dates present dans les fichiers
                     File.Delete(path);          //Destruction du fichier csv
                     delTempFile();              //Destruction du repertoire temporaire
-                    data.putDataIn(i, tab_d);       //ajout des données dans l'objet dataFI
+                    data.putDataIn(i, alignDates(data, dates, tab_d));       //ajout des données dans l'objet dataFI
                 }
             }
             return data;                        //retourne l'objet contenant les données
+        }
+
+        /// <summary>
+        /// Place chaque ligne de tab_d a la position de sa date dans les dates de data.
+        /// </summary>
+        private static double[,] alignDates(DataFI data, DateTime[] dates, double[,] tab_d)
+        {
+            double[,] tab_a = new double[data.getdates().Length, tab_d.GetLength(1)];
+            for (int j = 0; j < dates.Length; j++)
+            {
+                for (int k = 0; k < tab_d.GetLength(1) && data.Hashdate(dates[j]) >= 0; k++)
+                {
+                    tab_a[data.Hashdate(dates[j]), k] = tab_d[j, k];
+                }
+            }
+            return tab_a;
         }
 
         /// <summary>

@@ -65,6 +65,16 @@ namespace GoogleFiMag.Tests
             DataFI weekly = new GoogleFI(Tickers, From, To, 7).ExportDataFI(fields);
             Assert.Equal(fields, weekly.getData());
             AssertData(weekly, fields, Finance.Weeks);
+
+            // .DJI has no quote on 11 November: each ticker's quotes stay on their dates, under the first ticker's.
+            DateTime nov9 = new DateTime(2026, 11, 9), nov13 = new DateTime(2026, 11, 13);
+            foreach (DataFI mixed in new[] { new GoogleFI(new[] { "NYSE:IBM", "INDEXDJX:.DJI" }, nov9, nov13, 1).ExportDataFI(), new GoogleFI(new[] { "INDEXDJX:.DJI", "NYSE:IBM" }, nov9, nov13, 1).ExportDataFI(new[] { "Close" }) })
+            {
+                DateTime[] dates = mixed.getdates();
+                Assert.Equal(Finance.Days(mixed.getTabIndex()[0], nov9, nov13).Select(d => d.Date), dates);
+                for (int i = 0; i < 2; i++)
+                    Assert.Equal(dates.Select(date => Finance.Days(mixed.getTabIndex()[i], date, date).Select(d => d.Values[3]).DefaultIfEmpty(0).Single()), dates.Select((date, j) => mixed.getVal(i, j, mixed.Hashdonnee("Close"))));
+            }
         }
 
         [Fact]
