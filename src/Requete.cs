@@ -374,8 +374,8 @@ namespace GoogleFiMag
             // The header row is written first so that readcsv can skip it in the same way as a
             // downloaded CSV.
             File.WriteAllText(pathcsv, "Date,Open,High,Low,Close,Volume\n");
-            // Fetches 30-row pages until htmltocsv reports the start date was reached or no table
-            // was found. If neither happens, the loop does not end.
+            // Fetches 30-row pages until htmltocsv reports the start date was reached or a page
+            // with no row.
             while (over ==0)
             {
                 string url = getUrlNoCSV(Reuter,debut,fin,freq,n);
@@ -395,12 +395,12 @@ namespace GoogleFiMag
         }
 		
 		/// <summary>
-		/// Appends one CSV line per table row and returns 1 when the page has no price table or
-		/// contains the row for debut, which ends the paging.
+		/// Appends one CSV line per table row and returns 1 when the page has no price row or
+		/// reaches debut (its last, oldest row is not after debut), which ends the paging.
 		/// </summary>
 		private static int htmltocsv(string[] fichierhtml, string csv, DateTime debut)
         {
-            int retour = 0;
+            int retour = 1;
             int index = 0;
             while (fichierhtml[index] != "<table class=\"gf-table historical_price\">")
             {
@@ -480,9 +480,10 @@ namespace GoogleFiMag
 	
 	                index++;
 	                File.AppendAllText(csv, id + "\n");
-	                // Paging stops only on an exact match, so a debut that falls on a non-trading
-	                // day is never matched.
-	                if (date == debut)
+	                // Rows come newest first, so the oldest row decides; a debut that falls on a
+	                // non-trading day or has a time part is reached too.
+	                retour = 0;
+	                if (date <= debut)
 	                {
 	                    retour = 1;
 	                }
