@@ -504,7 +504,8 @@ namespace GoogleFiMag
             dr = deconncmd.ExecuteReader(); dr.Close();
             deconncmd.CommandText = "EXEC sp_detach_db @dbname";
             deconncmd.Parameters.AddWithValue("@dbname", db);
-            deconncmd.ExecuteReader();
+            dr = deconncmd.ExecuteReader(); dr.Close();
+            sqlConn.Close();
 
             // The detached file is copied as DataBase.mdf and the working files are removed, so
             // only the returned path is left.
@@ -684,6 +685,7 @@ namespace GoogleFiMag
             catch (Exception erreur)
             {
                 // s'il y a eu une erreur, on la relance
+                MyConnection.Close();
                 throw erreur;                        
             }
         }

@@ -259,8 +259,8 @@ namespace GoogleFiMag
                 Stream resstream = webClient.OpenRead(myUri);
                 StreamReader read = new StreamReader(resstream);
                 resultat = read.ReadToEnd();
-                resultat = parseline(resultat);
                 resstream.Close();
+                resultat = parseline(resultat);
             }
             catch
             {
@@ -323,8 +323,8 @@ namespace GoogleFiMag
                 Stream resstream = webClient.OpenRead(myUri);
                 StreamReader read = new StreamReader(resstream);
                 resultat = read.ReadToEnd();
-                resultat = parselinePrice(resultat);
                 resstream.Close();
+                resultat = parselinePrice(resultat);
             }
             catch
             {
