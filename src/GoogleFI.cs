@@ -195,9 +195,10 @@ namespace GoogleFiMag
             double[,] tab_a = new double[data.getdates().Length, tab_d.GetLength(1)];
             for (int j = 0; j < dates.Length; j++)
             {
-                for (int k = 0; k < tab_d.GetLength(1) && data.Hashdate(dates[j]) >= 0; k++)
+                int position = data.Hashdate(dates[j]);
+                for (int k = 0; k < tab_d.GetLength(1) && position >= 0; k++)
                 {
-                    tab_a[data.Hashdate(dates[j]), k] = tab_d[j, k];
+                    tab_a[position, k] = tab_d[j, k];
                 }
             }
             return tab_a;
