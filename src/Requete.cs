@@ -374,7 +374,7 @@ namespace GoogleFiMag
             // The header row is written first so that readcsv can skip it in the same way as a
             // downloaded CSV.
             File.WriteAllText(pathcsv, "Date,Open,High,Low,Close,Volume\n");
-            // Fetches 30-row pages until htmltocsv reports the start date was reached or a page
+            // Fetches 30-row pages until htmltocsv reports the earlier bound was reached or a page
             // with no row.
             while (over ==0)
             {
@@ -386,7 +386,7 @@ namespace GoogleFiMag
                 string[] hmtlpage = result.Split('\n');
                 n = n+30;
                 resstream.Close();
-                over = htmltocsv(hmtlpage, pathcsv, debut);
+                over = htmltocsv(hmtlpage, pathcsv, debut < fin ? debut : fin);
 
             }
 

@@ -24,13 +24,14 @@ namespace GoogleFiMag.Tests
         }
 
         [Theory]
-        [InlineData(5)]
-        [InlineData(4)]
-        public void IndexComesThroughItsHtmlPages(int startDay)
+        [InlineData(5, false)]
+        [InlineData(4, false)]
+        [InlineData(4, true)]
+        public void IndexComesThroughItsHtmlPages(int startDay, bool reversed)
         {
-            // Oct 5, 2026 is a Monday, Oct 4 a Sunday: more than 30 rows, so two pages.
+            // Oct 5, 2026 is a Monday, Oct 4 a Sunday: more than 30 rows, so two pages, also with the bounds reversed.
             DateTime start = new DateTime(2026, 10, startDay), end = new DateTime(2026, 11, 27);
-            DataFI data = new GoogleFI("INDEXDJX:.DJI", start, end, 1).ExportDataFI();
+            DataFI data = (reversed ? new GoogleFI("INDEXDJX:.DJI", end, start, 1) : new GoogleFI("INDEXDJX:.DJI", start, end, 1)).ExportDataFI();
             var days = Finance.Days("INDEXDJX:.DJI", start, end);
             Assert.True(days.Count > 30);
             Assert.Equal(days.Select(d => d.Date), data.getdates());
