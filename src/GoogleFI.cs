@@ -413,8 +413,8 @@ namespace GoogleFiMag
                 {
                     // Decimal commas from the current culture become dots so they are not read as
                     // CSV separators, e.g. "12,5" becomes "12.5".
-                    string wsh=datafi.getVal(datafi.Hashindex(index), (i - 1), j).ToString();
-                    export[i] += "," + wsh.Replace(",", ".");
+                    string valeur=datafi.getVal(datafi.Hashindex(index), (i - 1), j).ToString();
+                    export[i] += "," + valeur.Replace(",", ".");
                 }
             }
             // The "2" suffix sets this filtered file apart from the raw download and shares the

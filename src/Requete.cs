@@ -383,10 +383,10 @@ namespace GoogleFiMag
                 Stream resstream = webClient.OpenRead(myUri);
                 StreamReader read = new StreamReader(resstream);
                 string result = read.ReadToEnd();
-                string[] hmtlpage = result.Split('\n');
+                string[] htmlpage = result.Split('\n');
                 n = n+30;
                 resstream.Close();
-                over = htmltocsv(hmtlpage, pathcsv, debut < fin ? debut : fin);
+                over = htmltocsv(htmlpage, pathcsv, debut < fin ? debut : fin);
 
             }
 
@@ -417,69 +417,69 @@ namespace GoogleFiMag
 	                // The fixed Remove counts strip the HTML cell prefix from each line, so every
 	                // row is expected to be exactly six lines: date, open, high, low, close,
 	                // volume.
-	                string bimbo = fichierhtml[index].Remove(0, 15);
+	                string datecell = fichierhtml[index].Remove(0, 15);
 	
 	
 	                DateTime date;
-	                string id;
-	                string[] bimboinput;
+	                string csvline;
+	                string[] cellparts;
 	
-	                bimboinput = bimbo.Split(' ');
-	                date = DateTime.Parse(bimboinput[1].Split(',')[0] + "/" + bimboinput[0] + "/" + bimboinput[2]);
+	                cellparts = datecell.Split(' ');
+	                date = DateTime.Parse(cellparts[1].Split(',')[0] + "/" + cellparts[0] + "/" + cellparts[2]);
 	
 	
 	                // Builds the date as "day-Mon-yy", for example "Mar 5, 2012" gives "5-Mar-12",
 	                // the form Convertir parses.
-	                id = bimboinput[1].Split(',')[0] + "-" + bimboinput[0] + "-" + bimboinput[2][2] + bimboinput[2][3] + ",";
+	                csvline = cellparts[1].Split(',')[0] + "-" + cellparts[0] + "-" + cellparts[2][2] + cellparts[2][3] + ",";
 	
 	                index++;
-	                string bimbo2 = fichierhtml[index].Remove(0, 16);
-	                bimboinput = bimbo2.Split(',');
+	                string opencell = fichierhtml[index].Remove(0, 16);
+	                cellparts = opencell.Split(',');
 	                // Splitting on ',' and joining again removes thousands separators such as
 	                // 1,234.50 to 1234.50, so the value stays in one CSV column.
-	                for (int i = 0; i < bimboinput.Length; i++)
+	                for (int i = 0; i < cellparts.Length; i++)
 	                {
-	                    id = id + bimboinput[i];
+	                    csvline = csvline + cellparts[i];
 	                }
-	                id = id + ",";
+	                csvline = csvline + ",";
 	
 	                index++;
-	                string bimbo3 = fichierhtml[index].Remove(0, 16);
-	                bimboinput = bimbo3.Split(',');
-	                for (int i = 0; i < bimboinput.Length; i++)
+	                string highcell = fichierhtml[index].Remove(0, 16);
+	                cellparts = highcell.Split(',');
+	                for (int i = 0; i < cellparts.Length; i++)
 	                {
-	                    id = id + bimboinput[i];
+	                    csvline = csvline + cellparts[i];
 	                }
-	                id = id + ",";
+	                csvline = csvline + ",";
 	
 	                index++;
-	                string bimbo4 = fichierhtml[index].Remove(0, 16);
-	                bimboinput = bimbo4.Split(',');
-	                for (int i = 0; i < bimboinput.Length; i++)
+	                string lowcell = fichierhtml[index].Remove(0, 16);
+	                cellparts = lowcell.Split(',');
+	                for (int i = 0; i < cellparts.Length; i++)
 	                {
-	                    id = id + bimboinput[i];
+	                    csvline = csvline + cellparts[i];
 	                }
-	                id = id + ",";
+	                csvline = csvline + ",";
 	
 	                index++;
-	                string bimbo5 = fichierhtml[index].Remove(0, 16);
-	                bimboinput = bimbo5.Split(',');
-	                for (int i = 0; i < bimboinput.Length; i++)
+	                string closecell = fichierhtml[index].Remove(0, 16);
+	                cellparts = closecell.Split(',');
+	                for (int i = 0; i < cellparts.Length; i++)
 	                {
-	                    id = id + bimboinput[i];
+	                    csvline = csvline + cellparts[i];
 	                }
-	                id = id + ",";
+	                csvline = csvline + ",";
 	
 	                index++;
-	                string bimbo6 = fichierhtml[index].Remove(0, 19);
-	                bimboinput = bimbo6.Split(',');
-	                for (int i = 0; i < bimboinput.Length; i++)
+	                string volumecell = fichierhtml[index].Remove(0, 19);
+	                cellparts = volumecell.Split(',');
+	                for (int i = 0; i < cellparts.Length; i++)
 	                {
-	                    id = id + bimboinput[i];
+	                    csvline = csvline + cellparts[i];
 	                }
 	
 	                index++;
-	                File.AppendAllText(csv, id + "\n");
+	                File.AppendAllText(csv, csvline + "\n");
 	                // Rows come newest first, so the oldest row decides; a debut that falls on a
 	                // non-trading day or has a time part is reached too.
 	                retour = 0;

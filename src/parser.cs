@@ -166,8 +166,8 @@ namespace GoogleFiMag
             {
                 using (StreamReader lecture = new StreamReader(fichiercsv))
                 {
-                    string bimbo;
-                    while ((bimbo = lecture.ReadLine()) != null)
+                    string ligne;
+                    while ((ligne = lecture.ReadLine()) != null)
                     {
                         n++; 
                     }
@@ -189,17 +189,17 @@ namespace GoogleFiMag
             {
                 using (StreamReader lecture = new StreamReader(fichiercsv))
                 {
-                    string bimbo;
-                    string[] bimboinput;
-                    string bimbo2;
+                    string ligne;
+                    string[] champs;
+                    string valeur;
                     bool premiereligne = true;
 
                     // Rows are filled from the end because the source lists newest first, so
                     // TabDate ends up in ascending order.
                     int cpt = n - 1;
-                    while ((bimbo = lecture.ReadLine()) != null)
+                    while ((ligne = lecture.ReadLine()) != null)
                     {
-                        bimboinput = bimbo.Split(',');
+                        champs = ligne.Split(',');
                         if (premiereligne == true)
                         {
                             premiereligne = false;
@@ -207,14 +207,14 @@ namespace GoogleFiMag
                         else
                         {
 
-                            TabDate[cpt] = Convertir(bimboinput[0]);
+                            TabDate[cpt] = Convertir(champs[0]);
 
                             for (int i = 0; i < nb_champ; i++)
                             {
                                 // The service writes '.' decimals whatever the caller's
                                 // culture, so the text is parsed with the invariant culture.
-                                bimbo2 = bimboinput[i + 1];
-                                TabFi[cpt, i] = Double.Parse(bimbo2, System.Globalization.CultureInfo.InvariantCulture);
+                                valeur = champs[i + 1];
+                                TabFi[cpt, i] = Double.Parse(valeur, System.Globalization.CultureInfo.InvariantCulture);
                             }
 
                             cpt--;

@@ -93,8 +93,8 @@ namespace GoogleFiMag
                  XPathNodeIterator ite4 = nav.Select("/RecupData/Frequence");
                  while (ite4.MoveNext())
                  {
-                     string mabob = ite4.Current.Value.Trim();
-                     if (mabob == "weekly")
+                     string frequence = ite4.Current.Value.Trim();
+                     if (frequence == "weekly")
                      {
                          num = 7;
                      }
