@@ -452,8 +452,7 @@ namespace GoogleFiMag
             File.WriteAllBytes(cur_dir + "\\export.mdf", my_file);          //cree le fichier mdf a partir de l'octet contenu dans le fichier "export.mdf"
             AppDomain.CurrentDomain.SetData("DataDirectory", cur_dir);
             linkDataContext dtc = new linkDataContext();
-            DataFI datafi = new DataFI();
-            datafi = ExportDataFI(tab_donnee);
+            DataFI datafi = ExportDataFI(tab_donnee);
             DateTime[] dates = datafi.getdates();
             for (int i = 0; i < tab_index.Length; i++)
             {
@@ -518,11 +517,9 @@ namespace GoogleFiMag
 
         public string ExportMDF(string cur_dir)
         {
-            string[] tab;
             // Default field set: all five quote values, in file order.
             string[] res = { "Open", "High", "Low", "Close", "Volume" };
-            tab = res;
-            return ExportMDF(tab,cur_dir);
+            return ExportMDF(res,cur_dir);
         }
 
         public string ExportMDF(string[] tab_donnee,string dir_file,string cur_dir)
@@ -692,10 +689,8 @@ namespace GoogleFiMag
         }
         public void ExportDB(string[] exportBDD)
         {
-            string[] tab;
             string[] res = { "Open", "High", "Low", "Close", "Volume" };
-            tab = res;
-            ExportDB(tab, exportBDD);
+            ExportDB(res, exportBDD);
         }
 
         /// <summary>
@@ -756,7 +751,7 @@ namespace GoogleFiMag
             string path = "c:\\GoogleFiTemp";
             if (Directory.Exists(path))
             {
-                Directory.Delete(@"c:\GoogleFiTemp", true);
+                Directory.Delete(path, true);
             }
         }
 

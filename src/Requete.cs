@@ -32,7 +32,7 @@ namespace GoogleFiMag
             string pathDir = @"c:\GoogleFiTemp";
             if (!Directory.Exists(pathDir))
             {
-                var di = Directory.CreateDirectory(pathDir);
+                Directory.CreateDirectory(pathDir);
             }
             string pathcsv = pathDir+@"\data.csv";
             string pathhtml = pathDir + @"\data.html";
@@ -40,7 +40,7 @@ namespace GoogleFiMag
             {
             	// A DNS lookup serves as a connectivity probe, so a missing network is reported as
             	// ConnectivityException rather than as an unknown symbol.
-            	System.Net.IPHostEntry e = System.Net.Dns.GetHostEntry("www.google.com");
+            	System.Net.Dns.GetHostEntry("www.google.com");
             }
             catch
             {
@@ -146,7 +146,7 @@ namespace GoogleFiMag
         	// of returned.
         	try
             {
-            	System.Net.IPHostEntry e = System.Net.Dns.GetHostEntry("www.google.com");
+            	System.Net.Dns.GetHostEntry("www.google.com");
             }
             catch
             {
@@ -242,7 +242,7 @@ namespace GoogleFiMag
         {
         	try
             {
-            	System.Net.IPHostEntry e = System.Net.Dns.GetHostEntry("www.google.com");
+            	System.Net.Dns.GetHostEntry("www.google.com");
             }
             catch
             {
@@ -308,7 +308,7 @@ namespace GoogleFiMag
         {
         	try
             {
-            	System.Net.IPHostEntry e = System.Net.Dns.GetHostEntry("www.google.com");
+            	System.Net.Dns.GetHostEntry("www.google.com");
             }
             catch
             {
