@@ -19,9 +19,7 @@ namespace GoogleFiMag
         {
             // Parses "d-Mon-yy" or "dd-Mon-yy", for example "5-Mar-12" gives 2012-03-05. A
             // one-digit day is detected by '-' in the second character.
-            string
-
-                jour;
+            string jour;
             string mois = null;
             string an;
             int debut;
